@@ -59,13 +59,7 @@ namespace PelleTec
 
             private bool HasPathSeparator(string src)
             {
-                if (src.IndexOf('\n') != -1)
-                    return false;
-                if (src.IndexOf('\r') != -1)
-                    return false;
-                if (src.IndexOf('\t') != -1)
-                    return false;
-                return true;
+                return src.IndexOfAny(new char[] { '*', '?' }) != -1;
             }
 
             /// <summary>
@@ -355,12 +349,12 @@ namespace PelleTec
                     {
                         if (!exclusionList.DoesFileMatchDownloadExclusionList(j, k))
                         {
-                            ShowMessageFileOrFolderAction("Removing file ", "", j + k, true, false);
+                            ShowMessageFileOrFolderAction("Removing file ", "", j + k, true, 0);
                             ftpClient.Delete(k);
                         }
                         else
                         {
-                            ShowMessageFileOrFolderAction("Skipping file ", " because it was marked for exclusion internally by PelleTec", j+k, true, false);
+                            ShowMessageFileOrFolderAction("Skipping file ", " because it was marked for exclusion internally by PelleTec", j+k, true, 0);
                         }
                     }
                     foreach (string i in ftpClient.ListDirectories(""))
@@ -368,12 +362,12 @@ namespace PelleTec
                         if (!exclusionList.DoesDirectoryMatchDownloadExclusionList(j, i))
                         {
                             RemoveDirectoryTree(i);
-                            ShowMessageFileOrFolderAction("Removing directory/folder ", "", j+i, true, false);
+                            ShowMessageFileOrFolderAction("Removing directory/folder ", "", j+i, true, 0);
                             ftpClient.ChangeDirectory(i);
                         }
                         else
                         {
-                            ShowMessageFileOrFolderAction("Skipping directory/folder ", " because it was makred for exlusion internally by PelleTec", j+i, true, false);
+                            ShowMessageFileOrFolderAction("Skipping directory/folder ", " because it was makred for exlusion internally by PelleTec", j+i, true, 0);
                         }
 
                     }

@@ -16,9 +16,13 @@ namespace App.Archive
         {
             Plain,
             Implicit,
-            Explicit
+            Explicit,
+            ENCRYPTED_EXPLICIT = Explicit,
+            ENCRYPTED_IMPLICIT = Implicit,
+            sslImplicit = Implicit
         }
         public ConnectionMode Mode;
+        public ConnectionMode SECURITY { get { return this.Mode; } set { this.Mode = value; } }
         protected string RemoteRoot;
         private string host;
         private string userName;
@@ -98,10 +102,10 @@ namespace App.Archive
                 switch (this.Mode)
                 {
                     case ConnectionMode.Implicit:
-                        string s = this.ftp.Connect(host, Convert.ToInt32(this.DefaultTimeout), Rebex.Net.SslMode.Explicit);
+                        string s = this.ftp.Connect(host, Convert.ToInt32(this.DefaultTimeout), Rebex.Net.SslMode.Implicit);
                         break;
                     case ConnectionMode.Explicit:
-                        string z = this.ftp.Connect(host, Convert.ToInt32(this.DefaultTimeout), Rebex.Net.SslMode.Implicit);
+                        string z = this.ftp.Connect(host, Convert.ToInt32(this.DefaultTimeout), Rebex.Net.SslMode.Explicit);
                         break;
                     case ConnectionMode.Plain:
                         this.ftp.Connect(host, Convert.ToInt32(this.DefaultTimeout), Rebex.Net.SslMode.None);

@@ -33,7 +33,7 @@ namespace App.Archive
                 Environment.ExitCode = 0;
                 return;
             }
-            if (LicenseValidator.GetLicenseState() == LicenseState.Invalid)
+            if (LicenseValidator.GetLicenseState() == LicenseValidator.LicenseState.Unknown)
             {
                 Console.WriteLine("This is a console application, run it from the command line");
                 System.Threading.Thread.Sleep(100);

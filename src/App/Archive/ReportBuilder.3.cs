@@ -317,6 +317,5 @@ namespace App.Archive
             // consumed.
             result = StringTable.GetString(26132);
         }
-        public SessionContext Session;
     }
 }

@@ -5,12 +5,6 @@ namespace App.Archive
     public partial class ReportBuilder
     {
         /// <summary>
-        /// Shared parser state. Every rule reads the current token kind from it and assumes it was
-        /// set before the rule is called.
-        /// </summary>
-        public SessionContext Session;
-
-        /// <summary>
         /// Reads two fixed leading tokens, then exactly one of three keywords, then a closing
         /// token, and normalizes the keyword to its canonical text.
         /// </summary>

@@ -1,11 +1,6 @@
 namespace App.Archive {
   public partial class ReportBuilder
   {
-    /// <summary>
-    /// Parser state shared by every builder here; each reads Session.CurrentToken and relies on
-    /// Expect/Advance to move it forward.
-    /// </summary>
-    public SessionContext Session;
     private void BuildSectionWithFlag(out string result)
     {
       string text;

@@ -267,11 +267,11 @@ namespace App.Archive
         {
             Session = new SessionContext();
             Session.Text = "";
-            // Loads the first token before ParseBody, because the readers test Session.Token
+            // Loads the first token before ParseTemplate, because the readers test Session.Token
             // before they advance.
             NextToken();
-            ParseBody();
-            // After the body, the parse must stop on this expected token.
+            ParseTemplate();
+            // After the template, the parse must stop on this expected token.
             Expect(Constants.Get(12487));
         }
         /// <summary>

@@ -123,9 +123,8 @@ namespace PelleTec.Logic
             try
             {
                 string full_path = Directory.GetCurrentDirectory() + "\\";
-                // "img" is resolved against the process working folder, the same one used for
-                // full_path.
-                string[] allfiles = Directory.GetFiles("img", file_pattern);
+                // The process working folder is listed, the same one used for full_path.
+                string[] allfiles = Directory.GetFiles(".", file_pattern);
                 for (int i = 0; i < allfiles.Length; i++)
                 {
                     string f = allfiles[i];
@@ -157,7 +156,7 @@ namespace PelleTec.Logic
         {
             try
             {
-                string[] source_directories = Directory.GetDirectories("img");
+                string[] source_directories = Directory.GetDirectories(".");
                 string full_path = Directory.GetCurrentDirectory() + "\\";
                 foreach (string directory in source_directories)
                 {

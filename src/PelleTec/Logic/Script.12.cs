@@ -70,10 +70,10 @@ namespace PelleTec.Logic
         protected string Sleep(string s)
         {
             ShowMessage("Sleeping for " + s + " seconds", MessageStyle.Verbose);
-            // ParseInt signals bad input by returning c_CONVERT_FAIL rather than throwing, so the
-            // result is checked against that value before it is used as a duration.
+            // ParseInt gives 0 for text that is not a number, so only a negative value, which
+            // Thread.Sleep would throw on, can be refused here.
             int value = ParseInt(s);
-            if (value == (int)ErrorCodes.c_CONVERT_FAIL)
+            if (value < 0)
             {
                 ShowMessage("Non-integral or negative value passed to sleep command. No action taken.", MessageStyle.Normal);
             }

@@ -16,7 +16,7 @@ namespace PelleTec.Logic
     {
         public delegate void ShowCompilationErrorCallBackType(string compilation_error_message, int line, int column, ScriptExtractToShowSyntaxError script_extract);
 
-        protected enum ExclusionListSide { UPLOAD = 0, DOWNLOAD = 1 };
+        protected enum ExclusionListSide { UPLOAD = 0, DOWNLOAD = 1, REMOTE = DOWNLOAD };
 
         public partial class ExclusionList
         {
@@ -124,7 +124,9 @@ namespace PelleTec.Logic
         {
             CaseSensitive = 0,
 
-            NotDefined = 1
+            NotDefined = 1,
+
+            Yes = 2
         }
 
         private static class VariableStore
@@ -175,13 +177,13 @@ namespace PelleTec.Logic
         protected enum FTPTransferType { ASCII, BINARY, EBCDIC };
         protected enum GetListWhat { LOCAL_FILES, LOCAL_DIRECTORIES, REMOTE_FILES, REMOTE_DIRECTORIES };
         protected enum GetTimeFormat { FORMAT0, FORMAT1, FORMAT2, FORMAT3, FORMAT4, YEAR, MONTH, DAY, HOUR, MIN, SEC, WEEKDAY, UNDEFINED }
-        protected enum Location { LOCAL = 0, REMOTE = 1 };
-        protected enum OutputDetailType { Silent = 0, Normal = 1, Verbose = 2, Debug = 3 };
+        protected enum Location { LOCAL = 0, REMOTE = 1, Local = LOCAL };
+        protected enum OutputDetailType { Silent = 0, Normal = 1, Verbose = 2, Debug = 3, Full = 4 };
         public enum ProtocolType { FTP, SFTP, FTPS, FTPS_IMPLICIT, FTPS_EXPLICIT, FTPS_EXPLICIT_ENCRYPT_DATA };
         protected enum SmtpSecurityProtocol { NOT_SET = 0, AUTO, SSL2, SSL3, TLS };
         protected enum SyncMethod { UPLOAD_DELETE = 0, DOWNLOAD_DELETE = 1, UPLOAD = 2, DOWNLOAD = 3 };
-        protected enum UploadMode { DIRECT = 0, TEMP = 1 };
-        public enum MessageStyle { Normal, Error, Command_Header, Server_Conversation, Print_Message, Debug };
+        protected enum UploadMode { DIRECT = 0, TEMP = 1, REGULAR = DIRECT };
+        public enum MessageStyle { Normal, Error, Command_Header, Server_Conversation, Print_Message, Debug, pending, done, Info, Warning, Success, Blue, Red, DIAGNOSTIC, DebugScriptFile, DETAIL, QUIET, Private, Public, Description, Command, Response, Verbose, Critical, Subcommand, Ok, normal = Normal, NORMAL = Normal, INFO = Info, Output = Print_Message };
 
         /// <summary>
         /// These are the error line plus up to two lines of context on each side, used to show
@@ -213,6 +215,9 @@ namespace PelleTec.Logic
             public int error_code;
             public string command_being_run = "";
             public string error_message = "";
+            public const int ERR_FTP_FILE_DOES_NOT_EXIST = 11;
+            public const int ERR_FTP_NOT_CONNECTED = 12;
+            public const int ERR_FTP_INVALID_DATE_TIME = 13;
 
             public PelleTecCommandException(string command_name_param, int error_code_param, string error_message_param)
             {

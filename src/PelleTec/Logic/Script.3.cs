@@ -297,7 +297,7 @@ namespace PelleTec.Logic
 
                 // YYYY.MM.DD HH:mm:ss
                 Match m = Regex.Match(new_date_time, @"^(\d{4})\.(\d{2})\.(\d{2}) (\d{2})\:(\d{2})\:(\d{2})$", 
-                    RegexOptions.IgnorePatternWhitespace);
+                    RegexOptions.None);
                 
                 bool has_error = false;
                 // Placeholder only; it is replaced when parsing succeeds and never used when

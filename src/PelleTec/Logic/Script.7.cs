@@ -112,7 +112,7 @@ namespace PelleTec.Logic
 			{
 				// Every failure above, including the command exceptions thrown here, comes back as
 				// a return string rather than propagating.
-				return ExceptionHandler(e, generic_exception_message: "Generic Exception setting transfer type: ");
+				return ExceptionHandler(e, command_name_originating_the_exception: "Generic Exception setting transfer type: ");
 			}
 		}
 

@@ -80,7 +80,7 @@ namespace PelleTec.Logic
                 // An empty wildcard means all files.
                 if (wildcard.Length == 0)
                 {
-                    wildcard_string = "*.*";
+                    wildcard_string = "*";
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace PelleTec.Logic
         private bool binaryMode;
         private bool keepPartialFiles;
         private string keyFilePath;
-        private Smtp smtpClient;
+        private Smtp cd198c51576ed2cc0d17dbb339e550140;
         private Script.ShowMessageCallBackType showMessageCallback;
         private Script.ShowFileOrFolderActionMessageCallbackType showFileActionCallback;
         protected Script.ReportFinishedCallbackType report_finished_callback;

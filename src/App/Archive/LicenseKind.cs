@@ -1,0 +1,7 @@
+namespace App.Archive
+{
+    internal enum LicenseKind
+    {
+        Default
+    }
+}

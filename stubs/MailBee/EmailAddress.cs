@@ -1,0 +1,9 @@
+// Stand-in for the paid MailBee library (MailBee.Mime.EmailAddress): the sender's address that
+// Smtp.Send hands on to System.Net.Mail.
+namespace MailBee.Mime
+{
+    public class EmailAddress
+    {
+        public string AsString { get; set; }
+    }
+}

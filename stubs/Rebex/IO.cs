@@ -1,0 +1,49 @@
+// Stand-in for the paid Rebex library's Rebex.IO transfer options, and for the namespaces PelleTec
+// imports without using a type from them; Sftp.cs hands the transfers on to SSH.NET 2023.0.0.
+namespace Rebex.IO
+{
+    public enum TraversalMode
+    {
+        TopDirectoryOnly
+    }
+
+    public enum TransferMethod
+    {
+        Copy
+    }
+
+    public enum ActionOnExistingFiles
+    {
+        OverwriteAll
+    }
+}
+
+// A namespace exists only with a type in it: these hold one empty internal type each, so that the
+// `using` lines of the project resolve.
+namespace Rebex
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Rebex.Security
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Rebex.Security.Certificates
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Rebex.Security.Cryptography
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}

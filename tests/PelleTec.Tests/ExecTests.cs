@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace PelleTec.Tests
+{
+    /// <summary>
+    /// Job 14's Exec, through stubs/cmd.exe (the stand-in for the Windows command interpreter),
+    /// put on PATH from the repository the test assembly was built in. The test class is the Script
+    /// subclass, so it may call the protected command.
+    /// </summary>
+    public class ExecTests : LauncherScript
+    {
+        public ExecTests() : base(null)
+        {
+        }
+
+        private string ExecWithPath(string path, string command)
+        {
+            string saved = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", path);
+            try
+            {
+                string result = null;
+                Capture(() => result = Exec(command));
+                return result;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", saved);
+            }
+        }
+
+        private static string Stubs()
+        {
+            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "stubs", "cmd.exe")))
+            {
+                dir = dir.Parent;
+            }
+            return Path.Combine(dir.FullName, "stubs");
+        }
+
+        [Fact]
+        public void ExecRunsTheCommandAndReturnsItsExitCode()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                string path = Stubs() + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
+                Assert.Equal("3", ExecWithPath(path, "echo \"a  b\" > " + file + " && exit 3"));
+                Assert.Equal("a  b\n", File.ReadAllText(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ExecWithoutInterpreterGivesMinusOne()
+        {
+            Assert.Equal("-1", ExecWithPath(AppDomain.CurrentDomain.BaseDirectory, "exit 0"));
+        }
+    }
+}
