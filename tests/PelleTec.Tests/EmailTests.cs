@@ -16,10 +16,6 @@ namespace PelleTec.Tests
     {
         private static readonly string SmtpBase = Path.Combine(Environment.GetEnvironmentVariable("SERVERS_BASE") ?? "/tmp/pelletec-servers", "smtp");
 
-        public EmailTests() : base(null)
-        {
-        }
-
         private string SendTo(string port, string subject, string attachment)
         {
             string result = null;

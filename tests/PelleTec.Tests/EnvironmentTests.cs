@@ -15,9 +15,6 @@ namespace PelleTec.Tests
     /// </summary>
     public class EnvironmentTests : LauncherScript
     {
-        public EnvironmentTests() : base(null)
-        {
-        }
 
         private const string ChildSource = @"
 using System;

@@ -11,9 +11,6 @@ namespace PelleTec.Tests
     /// </summary>
     public class ExecTests : LauncherScript
     {
-        public ExecTests() : base(null)
-        {
-        }
 
         private string ExecWithPath(string path, string command)
         {

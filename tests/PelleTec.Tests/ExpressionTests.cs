@@ -9,9 +9,6 @@ namespace PelleTec.Tests
     /// </summary>
     public class ExpressionTests : LauncherScript
     {
-        public ExpressionTests() : base(null)
-        {
-        }
 
         [Fact]
         public void ExpressionsGiveTheResultsTheirCommentsSay()

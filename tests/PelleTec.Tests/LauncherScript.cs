@@ -10,29 +10,20 @@ namespace PelleTec.Tests
 {
     /// <summary>
     /// A script as a translated one is built: a Script subclass with Launcher's four callbacks.
-    /// Body runs inside Run(), so it may call the protected script commands.
+    /// Each test class derives from it and calls the protected script commands on itself.
     /// </summary>
-    public class LauncherScript : Script
+    public abstract class LauncherScript : Script
     {
-        public Action<LauncherScript> Body;
-
-        public LauncherScript(Action<LauncherScript> body)
+        protected LauncherScript()
             : base(Launcher.ShowMessage, Launcher.ShowFileOrFolderAction, Launcher.ReportFinished, Launcher.ReportFileTransferProgress)
         {
-            Body = body;
         }
 
         public override void Run()
         {
-            Body(this);
         }
 
-        /// <summary>Runs the body and returns what Launcher's callbacks printed.</summary>
-        public static string RunAndCapture(Action<LauncherScript> body)
-        {
-            return Capture(() => new LauncherScript(body).Run());
-        }
-
+        /// <summary>Runs the action and returns what Launcher's callbacks printed.</summary>
         public static string Capture(Action action)
         {
             TextWriter saved = Console.Out;

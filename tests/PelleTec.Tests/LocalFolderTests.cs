@@ -8,10 +8,6 @@ namespace PelleTec.Tests
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "ptlocal" + System.Guid.NewGuid().ToString("N").Substring(0, 8));
 
-        public LocalFolderTests() : base(null)
-        {
-        }
-
         private void InRoot(System.Action body)
         {
             string saved = Directory.GetCurrentDirectory();

@@ -12,10 +12,6 @@ namespace PelleTec.Tests
     {
         private readonly string log = Path.GetTempFileName();
 
-        public OutputTests() : base(null)
-        {
-        }
-
         public void Dispose()
         {
             CloseLogFile();

@@ -9,8 +9,8 @@ namespace PelleTec.Tests
     /// <summary>
     /// A script that works against the local servers (shared/servers.md): SFTP on 2222 (login
     /// folder Home), FTP and explicit FTPS on 2122, implicit FTPS on 2990, user tester/testpass.
-    /// Remote jobs go through SFTP: the plain-FTP client's IsConnected() hangs on the hidden
-    /// tables.
+    /// Remote jobs go through SFTP: the FTP and FTPS clients' IsConnected() probes the server with
+    /// a hidden-table command, blank on the stand-ins, so the commands that check it are refused.
     /// </summary>
     public abstract class RemoteScript : LauncherScript
     {
@@ -18,10 +18,6 @@ namespace PelleTec.Tests
         protected static readonly string Home = Path.Combine(Base, "home", "tester");
         /// <summary>A fresh name for the folders a test makes on the server and locally.</summary>
         protected readonly string Id = "pt" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        protected RemoteScript() : base(null)
-        {
-        }
 
         protected void OpenSftp()
         {
