@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace PelleTec.Tests
@@ -107,6 +108,13 @@ namespace PelleTec.Tests
             int header = Array.IndexOf(lines, "log_to failed with error code : 3");
             Assert.Equal("", lines[header - 1]);
             Assert.Equal("stop_log", lines[lines.Length - 1]);
+
+            Capture(() =>
+            {
+                LogTo(log, true);
+                StopLog();
+            });
+            Assert.Equal(lines, LogLines().Take(lines.Length));
         }
 
         [Fact]

@@ -234,8 +234,9 @@ namespace PelleTec.Logic
             }
         }
         /// <summary>
-        /// Any open log is closed first so its handle is released. The file is overwritten, not
-        /// appended to. AutoFlush keeps the log complete if the process ends suddenly.
+        /// Any open log is closed first so its handle is released. The file is appended to; LogTo
+        /// deletes it first when no append is asked. AutoFlush keeps the log complete if the
+        /// process ends suddenly.
         /// </summary>
         private void OpenLogFile(string log_file)
         {
@@ -243,7 +244,7 @@ namespace PelleTec.Logic
             {
                 logWriter.Close();
             }
-            logWriter = new StreamWriter(log_file, false, System.Text.Encoding.UTF8);
+            logWriter = new StreamWriter(log_file, true, System.Text.Encoding.UTF8);
             logWriter.AutoFlush = true;
         }
         protected void CloseLogFile()
