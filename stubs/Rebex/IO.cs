@@ -17,33 +17,3 @@ namespace Rebex.IO
         OverwriteAll
     }
 }
-
-// A namespace exists only with a type in it: these hold one empty internal type each, so that the
-// `using` lines of the project resolve.
-namespace Rebex
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}
-
-namespace Rebex.Security
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}
-
-namespace Rebex.Security.Certificates
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}
-
-namespace Rebex.Security.Cryptography
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}

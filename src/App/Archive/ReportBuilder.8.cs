@@ -37,77 +37,22 @@ namespace App.Archive
         }
 
         // Only the hidden grammar defines these: each reports the current token and yields no text.
-        private void BuildHeaderLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildDetailLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildTrailerLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void GetPrefixText(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void GetSuffixText(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildFooterLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void GetStatusText(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void GetModeText(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildClosingLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildConditionalLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildSwitchLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildSignatureLine(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void BuildAlternative(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void ReadExpression(out string result)
-        {
-            result = "";
-            EmitAndAdvance(Session.kind);
-        }
-        private void ReadName(out string result)
+        private void BuildHeaderLine(out string result) { NotInGrammar(out result); }
+        private void BuildDetailLine(out string result) { NotInGrammar(out result); }
+        private void BuildTrailerLine(out string result) { NotInGrammar(out result); }
+        private void GetPrefixText(out string result) { NotInGrammar(out result); }
+        private void GetSuffixText(out string result) { NotInGrammar(out result); }
+        private void BuildFooterLine(out string result) { NotInGrammar(out result); }
+        private void GetStatusText(out string result) { NotInGrammar(out result); }
+        private void GetModeText(out string result) { NotInGrammar(out result); }
+        private void BuildClosingLine(out string result) { NotInGrammar(out result); }
+        private void BuildConditionalLine(out string result) { NotInGrammar(out result); }
+        private void BuildSwitchLine(out string result) { NotInGrammar(out result); }
+        private void BuildSignatureLine(out string result) { NotInGrammar(out result); }
+        private void BuildAlternative(out string result) { NotInGrammar(out result); }
+        private void ReadExpression(out string result) { NotInGrammar(out result); }
+        private void ReadName(out string result) { NotInGrammar(out result); }
+        private void NotInGrammar(out string result)
         {
             result = "";
             EmitAndAdvance(Session.kind);

@@ -1,7 +1,6 @@
 using Rebex;
 using Rebex.IO;
 using Rebex.Net;
-using Rebex.Security.Certificates;
 using System;
 using System.Threading;
 using System.Linq;
