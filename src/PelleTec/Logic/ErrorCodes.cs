@@ -1,7 +1,7 @@
 namespace PelleTec.Logic
 {
     /// <summary>
-    /// Codes of the other commands. c_CONVERT_FAIL is -1, a value Sleep refuses anyway.
+    /// Codes of the timing, text and connection commands.
     /// </summary>
     public enum ErrorCodes
     {
