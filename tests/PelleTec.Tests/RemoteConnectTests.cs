@@ -94,6 +94,29 @@ namespace PelleTec.Tests
         }
 
         [Fact]
+        public void SessionSettingsReachTheServerOrAreRefused()
+        {
+            Capture(() =>
+            {
+                Assert.Equal("", SetProtocol(ProtocolType.FTPS_EXPLICIT));
+                Assert.Equal("", SetPort("2122"));
+                Assert.Equal("", OpenHost("localhost", "tester", "testpass"));
+                // vsftpd has no MODE Z: its refusal reaches the command as a plain failure.
+                Assert.Equal("3", SetModeZ(true));
+                Assert.Equal("", SetModeZ(false));
+                Assert.Equal("2", SetType(FTPTransferType.EBCDIC));
+                Assert.Equal("", SetType(FTPTransferType.ASCII));
+                Assert.Equal("", SetPassive(false));
+                Assert.Equal("", SetSpeed("65536"));
+                Assert.Throws<PelleTecCommandException>(() => SetSpeed("fast"));
+                Assert.Equal("", CloseHost());
+                OpenSftp();
+                Assert.Equal("1", SetType(FTPTransferType.BINARY));
+                Assert.Equal("", CloseHost());
+            });
+        }
+
+        [Fact]
         public void FtpsRefusesACertificateIssuedToAnotherName()
         {
             string output = Capture(() =>
