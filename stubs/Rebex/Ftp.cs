@@ -128,7 +128,7 @@ namespace Rebex.Net
         {
             int code;
             int.TryParse(lastReply.Code, out code);
-            return new FtpResponse(code, lastReply.Message);
+            return new FtpResponse(code);
         }
 
         /// <summary>Downloads remotePath to localPath and returns the bytes received.</summary>

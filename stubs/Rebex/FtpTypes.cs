@@ -42,12 +42,10 @@ namespace Rebex.Net
     public class FtpResponse
     {
         public int Code { get; }
-        public string Description { get; }
 
-        internal FtpResponse(int code, string description)
+        internal FtpResponse(int code)
         {
             Code = code;
-            Description = description;
         }
     }
 
