@@ -1,5 +1,5 @@
-// Stand-in for the paid Rebex library's Rebex.IO transfer options, and for the namespaces PelleTec
-// imports without using a type from them; Sftp.cs hands the transfers on to SSH.NET 2023.0.0.
+// Stand-in for the paid Rebex library's Rebex.IO transfer options; Sftp.cs hands the transfers on
+// to SSH.NET 2023.0.0.
 namespace Rebex.IO
 {
     public enum TraversalMode

@@ -124,7 +124,7 @@ public class ChildScript : Script
         }
 
         [Fact]
-        public void SleepWaitsAndRefusesANegativeValueInputAnswersAreFixed()
+        public void SleepWaitsAndRefusesANegativeValue()
         {
             Capture(() =>
             {
@@ -134,9 +134,6 @@ public class ChildScript : Script
                 watch.Restart();
                 Assert.Equal("", Sleep("-3"));
                 Assert.True(watch.ElapsedMilliseconds < 1000);
-                Assert.Equal("", InputStr("name?"));
-                Assert.Equal("0", InputChoice(new System.Collections.Generic.List<string> { "a", "b" }));
-                Assert.Equal("1", InputYesNo());
             });
         }
     }

@@ -34,20 +34,25 @@ namespace PelleTec.Tests
                 Assert.Equal("true", Print("hello"));
                 Assert.Equal("true", StopLog());
             });
-            Assert.Equal("Starting web server" + Environment.NewLine + "hello" + Environment.NewLine, output);
+            Assert.Equal("Log file already exists, deleting" + Environment.NewLine + "Creating log file " + log + Environment.NewLine
+                + "Starting web server" + Environment.NewLine + "hello" + Environment.NewLine, output);
             Assert.Equal(new[] { "Starting web server", "OK", "", "hello", "stop_log" }, LogLines());
         }
 
         [Fact]
-        public void NormalLevelShowsErrorsButNotPrint()
+        public void PrintAtTheNormalLevelReachesTheConsoleAndTheLogSilentHidesIt()
         {
             string output = Capture(() =>
             {
-                Print("hidden");
-                Assert.Equal("4", StopLog());
+                Assert.Equal("true", LogTo(log, false));
+                Assert.Equal("true", Print("first line"));
+                Silent(true);
+                Assert.Equal("true", Print("hidden"));
+                Assert.Equal("true", StopLog());
             });
+            Assert.Contains(Environment.NewLine + "first line" + Environment.NewLine, output);
             Assert.DoesNotContain("hidden", output);
-            Assert.Contains(Environment.NewLine + "stop_log failed with error code : 4" + Environment.NewLine + "log file is not opened", output);
+            Assert.Equal(new[] { "first line" }, LogLines());
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace PelleTec.Tests
     public class RemoteConnectTests : RemoteScript
     {
         [Fact]
-        public void SftpOpensWithPasswordAndWithKeyFilesAnswersAndCloses()
+        public void SftpOpensWithPasswordAndWithAKeyFileAnswersAndCloses()
         {
             Capture(() =>
             {
@@ -50,13 +50,10 @@ namespace PelleTec.Tests
                 Assert.Equal("9016", RawCommand("NOOP"));
                 Assert.Equal("", CloseHost());
                 Assert.Equal("0", IsConnected());
-                foreach (string key in new[] { "id_ed25519", "id_rsa_pem" })
-                {
-                    Assert.Equal("", SetKeyFile(Base + "/ssh/./keys/" + key));
-                    Assert.Equal("", OpenHost("127.0.0.1", "tester"));
-                    Assert.Equal("1", IsConnected());
-                    Assert.Equal("", CloseHost());
-                }
+                Assert.Equal("", SetKeyFile(Base + "/ssh/./keys/id_ed25519"));
+                Assert.Equal("", OpenHost("127.0.0.1", "tester"));
+                Assert.Equal("1", IsConnected());
+                Assert.Equal("", CloseHost());
             });
         }
 

@@ -101,8 +101,8 @@ namespace PelleTec.Logic
         }
         /// <summary>
         /// Shows and logs a message only if its style is allowed at the current detail level.
-        /// Silent shows nothing. Normal shows headers and normal messages. Verbose shows everything
-        /// except Debug. Debug shows everything.
+        /// Silent shows nothing. Normal shows headers, normal messages and printed text. Verbose shows
+        /// everything except Debug. Debug shows everything.
         /// </summary>
         public void ShowMessage(string msg, MessageStyle message_style = MessageStyle.Normal, ScriptExtractToShowSyntaxError script_extract = null)
         {
@@ -135,6 +135,7 @@ namespace PelleTec.Logic
                         case Script.MessageStyle.Server_Conversation:
                             throw_it = false;
                             break;
+                        case Script.MessageStyle.Print_Message:
                         case Script.MessageStyle.Normal:
                             throw_it = true;
                             break;
