@@ -254,7 +254,7 @@ namespace PelleTec
                         { error_message = "Current working directory may not be empty string.", error_code = 1 };
                     }
                     string dd = NormalizePath(dir);
-                    ftpClient.CreateDirectory(dd);
+                    ftpClient.ChangeDirectory(dd);
                     ShowMessage("Current Working Directory change command issued. New current working directory (according to server): " + NormalizePath(ftpClient.GetCurrentDirectory()), MessageStyle.done, null);
                     return success_string;
                 }
@@ -295,7 +295,7 @@ namespace PelleTec
                     ShowMessage("Server side making new directory/folder:  " + dir + " ...", MessageStyle.pending, null);
                     string d = NormalizePath(dir);
                     ShowMessage("Server side making directory/folder at remote path:  " + d, MessageStyle.pending, null);
-                    ftpClient.RemoveDirectory(d);
+                    ftpClient.CreateDirectory(d);
                     return success_string;
                 }
                 catch (Exception x)
@@ -320,14 +320,14 @@ namespace PelleTec
                     string d = NormalizePath(dir);
                     RemoveDirectoryTree(d);
                     ShowMessage("server side removing directory foler: " + d, MessageStyle.pending, null);
-                    ftpClient.ChangeDirectory(d);
+                    ftpClient.RemoveDirectory(d);
                     return success_string;
                 }
                 catch (Exception x)
                 {
                     try
                     {
-                        ftpClient.CreateDirectory(old_cwd);
+                        ftpClient.ChangeDirectory(old_cwd);
                     }
                     catch
                     {
@@ -343,7 +343,7 @@ namespace PelleTec
             {
                 try
                 {
-                    ftpClient.CreateDirectory(b);
+                    ftpClient.ChangeDirectory(b);
                     string j = ftpClient.GetCurrentDirectory();
                     foreach (string k in ftpClient.ListFiles(""))
                     {
@@ -363,7 +363,7 @@ namespace PelleTec
                         {
                             RemoveDirectoryTree(i);
                             ShowMessageFileOrFolderAction("Removing directory/folder ", "", j+i, true, 0);
-                            ftpClient.ChangeDirectory(i);
+                            ftpClient.RemoveDirectory(i);
                         }
                         else
                         {
@@ -371,7 +371,7 @@ namespace PelleTec
                         }
 
                     }
-                    ftpClient.CreateDirectory("..");
+                    ftpClient.ChangeDirectory("..");
                 }
                 catch
                 {

@@ -197,7 +197,7 @@ namespace App.Archive
             }
             this.ftp.Timeout = seconds * 1000;
         }
-        public override void Upload(string remoteFile, string localFile = null, DateTime? modifiedTime = null)
+        public override void Download(string remoteFile, string localFile = null, DateTime? modifiedTime = null)
         {
             try
             {
@@ -271,7 +271,7 @@ namespace App.Archive
                 }
             }
         }
-        public override void Download(string localFile, string remoteFile = null, DateTime? modifiedTime = null)
+        public override void Upload(string localFile, string remoteFile = null, DateTime? modifiedTime = null)
         {
             try
             {
@@ -618,7 +618,7 @@ namespace App.Archive
                 throw this.ToArchiveException(e);
             }
         }
-        public override void CreateDirectory(string path)
+        public override void ChangeDirectory(string path)
         {
             try
             {
@@ -640,7 +640,7 @@ namespace App.Archive
                 throw this.ToArchiveException(a);
             }
         }
-        public override void RemoveDirectory(string path)
+        public override void CreateDirectory(string path)
         {
             try
             {
@@ -659,7 +659,7 @@ namespace App.Archive
                 throw this.ToArchiveException(a);
             }
         }
-        public override void ChangeDirectory(string path)
+        public override void RemoveDirectory(string path)
         {
             try
             {

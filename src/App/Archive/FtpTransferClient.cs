@@ -176,7 +176,7 @@ namespace App.Archive
             return Constants.Get(17983) != 0;
         }
 
-        public override void Upload(string remotePath, string localPath = null, DateTime? modifiedTime = null)
+        public override void Download(string remotePath, string localPath = null, DateTime? modifiedTime = null)
         {
             try
             {
@@ -247,7 +247,7 @@ namespace App.Archive
             }
         }
 
-        public override void Download(string localPath, string remotePath = null, DateTime? modifiedTime = null)
+        public override void Upload(string localPath, string remotePath = null, DateTime? modifiedTime = null)
         {
             try
             {
@@ -582,7 +582,7 @@ namespace App.Archive
             }
         }
 
-        public override void CreateDirectory(string directory)
+        public override void ChangeDirectory(string directory)
         {
             try
             {
@@ -602,7 +602,7 @@ namespace App.Archive
             }
         }
 
-        public override void RemoveDirectory(string directory)
+        public override void CreateDirectory(string directory)
         {
             try
             {
@@ -622,7 +622,7 @@ namespace App.Archive
             }
         }
 
-        public override void ChangeDirectory(string directory)
+        public override void RemoveDirectory(string directory)
         {
             try
             {

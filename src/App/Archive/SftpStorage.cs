@@ -175,7 +175,7 @@ namespace App.Archive
             return false;
         }
 
-        public override void Upload(string remoteFile, string localFile = null, System.DateTime? modifiedTime = null)
+        public override void Download(string remoteFile, string localFile = null, System.DateTime? modifiedTime = null)
         {
             try
             {
@@ -247,7 +247,7 @@ namespace App.Archive
             }
         }
 
-        public override void Download(string localFile, string remoteFile = null, System.DateTime? modifiedTime = null)
+        public override void Upload(string localFile, string remoteFile = null, System.DateTime? modifiedTime = null)
         {
             try
             {
@@ -592,7 +592,7 @@ namespace App.Archive
             }
         }
 
-        public override void CreateDirectory(string directory)
+        public override void ChangeDirectory(string directory)
         {
             try
             {
@@ -614,7 +614,7 @@ namespace App.Archive
             }
         }
 
-        public override void RemoveDirectory(string directory)
+        public override void CreateDirectory(string directory)
         {
             try
             {
@@ -635,7 +635,7 @@ namespace App.Archive
             }
         }
 
-        public override void ChangeDirectory(string directory)
+        public override void RemoveDirectory(string directory)
         {
             try
             {

@@ -79,7 +79,7 @@ namespace PelleTec.Logic
         {
             try
             {
-                ftpClient.CreateDirectory(folder_name);
+                ftpClient.ChangeDirectory(folder_name);
                 string x = ftpClient.GetCurrentDirectory();
                 List<string> files_in_script = ftpClient.ListFiles("");
 
@@ -104,11 +104,11 @@ namespace PelleTec.Logic
                     // the exclusion list first.
                     RemoveDirectoryTree(folders_in_script.ElementAt(i));
                     ShowMessageFileOrFolderAction("read_in_folder_on_server", "ABORT_DUE_TO_EXCLUSION", x + folders_in_script.ElementAt(i), true, 1);
-                    ftpClient.ChangeDirectory(folders_in_script.ElementAt(i));
+                    ftpClient.RemoveDirectory(folders_in_script.ElementAt(i));
                 }
 
-                ftpClient.CreateDirectory("..");
-                ftpClient.ChangeDirectory(folder_name);
+                ftpClient.ChangeDirectory("..");
+                ftpClient.RemoveDirectory(folder_name);
             }
             catch
             {

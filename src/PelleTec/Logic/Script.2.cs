@@ -98,13 +98,13 @@ namespace PelleTec.Logic
                     return StringTable.GetString(1993);
                 }
                 // Read only after the connection check, so the catch block has a value to pass
-                // back to CreateDirectory if a later step fails.
+                // back to ChangeDirectory if a later step fails.
                 currentDir = ftpClient.GetCurrentDirectory();
                 string filename;
                 string dir;
                 SeparatePath(file, out filename, out dir);
                 if (filename.Length > Constants.GetValue(5983)) {
-                    ftpClient.CreateDirectory(filename);
+                    ftpClient.ChangeDirectory(filename);
                 }
                 // A false result is only a warning when dir contains a path separator. For a
                 // single plain name, nothing changing is an error.
@@ -122,7 +122,7 @@ namespace PelleTec.Logic
                 }
                 if (filename.Length > Constants.GetValue(5995)) {
                     ShowMessage(StringTable.GetString(4332) + currentDir, MessageStyle.Blue, null);
-                    ftpClient.CreateDirectory(currentDir);
+                    ftpClient.ChangeDirectory(currentDir);
                 }
 				return StringTable.GetString(1993);
             }
@@ -134,7 +134,7 @@ namespace PelleTec.Logic
                     // that ex, the original exception, reaches ExceptionHandler.
                     if (currentDir.Length > Constants.GetValue(6003))
 					{
-						ftpClient.CreateDirectory(currentDir);
+						ftpClient.ChangeDirectory(currentDir);
 					}
                 }
                 catch { }
@@ -205,16 +205,16 @@ namespace PelleTec.Logic
                     }
                 }
 				if (subdirs) {
-					// Each subdirectory is entered with CreateDirectory(dirname), and after the
-					// recursive call the StringTable 2865 entry is passed to CreateDirectory.
+					// Each subdirectory is entered with ChangeDirectory(dirname), and after the
+					// recursive call the StringTable 2865 entry is passed to ChangeDirectory.
 					// These two calls must stay paired for the next dirname to resolve against the
 					// same directory that was listed.
 					foreach(string dirname in ftpClient.ListDirectories("")) {
-						ftpClient.CreateDirectory(dirname);
+						ftpClient.ChangeDirectory(dirname);
 						// The non-short-circuit | makes the recursion always run, and changed
 						// stays true if any level changed a file.
 						changed = ChModAux(mode, path, subdirs) | changed;
-						ftpClient.CreateDirectory(StringTable.GetString(2865));
+						ftpClient.ChangeDirectory(StringTable.GetString(2865));
 					}
 				}
 				return changed;
@@ -245,7 +245,7 @@ namespace PelleTec.Logic
                 string filename;
                 SeparatePath(file, out path, out filename);
                 if (path.Length > Constants.GetValue(6067)) {
-                    ftpClient.CreateDirectory(path);
+                    ftpClient.ChangeDirectory(path);
                 }
                 string tmpCurrDir = ftpClient.GetCurrentDirectory();
                 // With no separator in filename, a single file is deleted without listing.
@@ -282,7 +282,7 @@ namespace PelleTec.Logic
                 }
 				// Passed back before returning so that later commands see the directory as it was
 				// before this command.
-				ftpClient.CreateDirectory(currentDir);
+				ftpClient.ChangeDirectory(currentDir);
 				return StringTable.GetString(1993);
             }
 			catch (Exception ex)
@@ -292,7 +292,7 @@ namespace PelleTec.Logic
                     // and never let a restore failure replace the original exception.
                     if (currentDir.Length > Constants.GetValue(6103))
 					{
-						ftpClient.CreateDirectory(currentDir);
+						ftpClient.ChangeDirectory(currentDir);
 					}
                 }
                 catch { }
@@ -348,11 +348,11 @@ namespace PelleTec.Logic
                         // tmpCurrDir is read only under the same condition that guards the restore
                         // below, so the directory is changed and restored only in pairs.
                         tmpCurrDir = ftpClient.GetCurrentDirectory();
-                        ftpClient.CreateDirectory(dir);
+                        ftpClient.ChangeDirectory(dir);
                     }
                     long fileSizeLong = ftpClient.GetSize(filename);
                     if (dir.Length > Constants.GetValue(6139)) {
-                        ftpClient.CreateDirectory(tmpCurrDir);
+                        ftpClient.ChangeDirectory(tmpCurrDir);
                     }
                     ShowMessage(StringTable.GetString(4747) + fileSizeLong + StringTable.GetString(4774), MessageStyle.Blue, null);
                     fileSize = fileSizeLong.ToString();
@@ -363,7 +363,7 @@ namespace PelleTec.Logic
                         // then leaves the directory alone.
                         if (tmpCurrDir.Length > Constants.GetValue(6147))
                         {
-                            ftpClient.CreateDirectory(tmpCurrDir);
+                            ftpClient.ChangeDirectory(tmpCurrDir);
                         }
                     }
                     catch { }

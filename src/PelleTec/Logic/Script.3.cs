@@ -73,14 +73,14 @@ namespace PelleTec.Logic
                         // tmp1 is set only when the directory is changed, so the catch block
                         // restores the directory only in that case.
                         tmp1 = this.ftpClient.GetCurrentDirectory();
-                        this.ftpClient.CreateDirectory(longMask);
+                        this.ftpClient.ChangeDirectory(longMask);
                     }
                     DateTime modified_time = this.ftpClient.GetModifiedTime(shortMask);
                     if (longMask.Length > 0)
                     {
                         // Returns to the directory that was current before the call, so later
                         // script commands keep resolving paths against it.
-                        this.ftpClient.CreateDirectory(tmp1);
+                        this.ftpClient.ChangeDirectory(tmp1);
                     }
                     string ret = string.Format("{0}.{1}.{2} {3}:{4}:{5}",
                         modified_time.Year,
@@ -101,7 +101,7 @@ namespace PelleTec.Logic
                 try
                 {
                     if (tmp1.Length > 0)
-                        this.ftpClient.CreateDirectory(tmp1);
+                        this.ftpClient.ChangeDirectory(tmp1);
                 }
                 catch
                 {
@@ -234,7 +234,7 @@ namespace PelleTec.Logic
                     // On failure the remote directory is restored to the one remembered before
                     // renaming, ignoring any error in doing so.
                     if (tmp1.Length > 0)
-                        this.ftpClient.CreateDirectory(tmp1);
+                        this.ftpClient.ChangeDirectory(tmp1);
                 }
                 catch
                 {
@@ -363,14 +363,14 @@ namespace PelleTec.Logic
                         // The current directory is saved before entering the file's folder so it
                         // can be restored after the call or in the catch block.
                         tmp1 = this.ftpClient.GetCurrentDirectory();
-                        this.ftpClient.CreateDirectory(longMask);
+                        this.ftpClient.ChangeDirectory(longMask);
                     }
                     ShowMessage("SetFileTime: File:" + @path + "->" + @new_date_time , MessageStyle.DIAGNOSTIC);
                     this.ftpClient.SetModifiedTime(shortMask, dt);
 
                     if (longMask.Length > 0)
                     {
-                        this.ftpClient.CreateDirectory(tmp1);
+                        this.ftpClient.ChangeDirectory(tmp1);
                     }
                 }
                 return "";
@@ -380,7 +380,7 @@ namespace PelleTec.Logic
                 try
                 {
                     if (tmp1.Length > 0)
-                        this.ftpClient.CreateDirectory(tmp1);
+                        this.ftpClient.ChangeDirectory(tmp1);
                 }
                 catch
                 {

@@ -48,7 +48,7 @@ namespace PelleTec.Logic
                 // both the success and failure paths.
                 exec_dir = Directory.GetCurrentDirectory() + StringTable.get_item(1990);
 
-                if (get_path.Length > Constants.get_item(6539)) ftpClient.CreateDirectory(get_path);
+                if (get_path.Length > Constants.get_item(6539)) ftpClient.ChangeDirectory(get_path);
 
                 // With no file part, a non-empty path makes subdirs take a configured value
                 // instead of the caller's flag.
@@ -83,7 +83,7 @@ namespace PelleTec.Logic
 
                 if (subdirs || get_path.Length > Constants.get_item(6563))
                 {
-                    ftpClient.CreateDirectory(wd_orig);
+                    ftpClient.ChangeDirectory(wd_orig);
                 }
 
                 Directory.SetCurrentDirectory(exec_dir);
@@ -98,7 +98,7 @@ namespace PelleTec.Logic
                     Directory.SetCurrentDirectory(exec_dir);
                     // wd_orig stays empty unless it was captured above, so the remote side is
                     // restored only when it was recorded.
-                    if (wd_orig.Length > Constants.get_item(6567)) ftpClient.CreateDirectory(wd_orig);
+                    if (wd_orig.Length > Constants.get_item(6567)) ftpClient.ChangeDirectory(wd_orig);
                 } catch { }
                 return ExceptionHandler(e, StringTable.get_item(6525), Constants.get_item(6571) != 0);
             }
@@ -126,7 +126,7 @@ namespace PelleTec.Logic
 
                         } catch { }
 
-                        ftpClient.Upload(item, null, last_mod);
+                        ftpClient.Download(item, null, last_mod);
 
                         total_files += Constants.get_item(6591);
 
@@ -165,7 +165,7 @@ namespace PelleTec.Logic
 
                         } catch { }
 
-                        ftpClient.Upload(get_file, null, last_mod);
+                        ftpClient.Download(get_file, null, last_mod);
                     }
                     else
                     {
@@ -193,7 +193,7 @@ namespace PelleTec.Logic
                             // relative names listed in the nested call resolve inside it on both
                             // ends.
                             Directory.SetCurrentDirectory(get_directory);
-                            ftpClient.CreateDirectory(get_directory);
+                            ftpClient.ChangeDirectory(get_directory);
 
                             // The nested call gets the running total, and its return value is
                             // added onto that total.
@@ -202,7 +202,7 @@ namespace PelleTec.Logic
                             // are in the parent folder again before the next directory in the loop
                             // is handled.
                             Directory.SetCurrentDirectory(StringTable.get_item(2865));
-                            ftpClient.CreateDirectory(StringTable.get_item(2865));
+                            ftpClient.ChangeDirectory(StringTable.get_item(2865));
                         }
                         else
                         {
@@ -302,7 +302,7 @@ namespace PelleTec.Logic
                 }
                 if (subdirs || put_path.Length > Constants.get_item(6675))
                 {
-                    ftpClient.CreateDirectory(put_folder);
+                    ftpClient.ChangeDirectory(put_folder);
                 }
                 Directory.SetCurrentDirectory(wd_orig); // return to original directory
                 return StringTable.get_item(1993);
@@ -314,7 +314,7 @@ namespace PelleTec.Logic
                     Directory.SetCurrentDirectory(wd_orig); // return to original directory
                     // put_folder stays empty unless it was captured, which limits the remote
                     // restore to that case.
-                    if (put_folder.Length > Constants.get_item(6679)) ftpClient.CreateDirectory(put_folder);
+                    if (put_folder.Length > Constants.get_item(6679)) ftpClient.ChangeDirectory(put_folder);
                 }
                 catch { }
                 return ExceptionHandler(e, StringTable.get_item(6779), Constants.get_item(6683) != 0);
@@ -358,7 +358,7 @@ namespace PelleTec.Logic
                         // The local last-write time is read before the transfer and passed along
                         // with it.
                         DateTime lastWrite = File.GetLastWriteTime(currentDir + upload_file);
-                        ftpClient.Download(upload_file, null, lastWrite);
+                        ftpClient.Upload(upload_file, null, lastWrite);
                     }
                     else
                     {
@@ -378,15 +378,15 @@ namespace PelleTec.Logic
                             ShowMessageFileOrFolderAction(StringTable.get_item(6794), StringTable.get_item(1835), currentDir + upload_directory + StringTable.get_item(1990), Constants.get_item(6723) != 0, Constants.get_item(6727));
                             if (!ftpClient.DirectoryExists(upload_directory))
                             {
-                                ftpClient.RemoveDirectory(upload_directory);
+                                ftpClient.CreateDirectory(upload_directory);
                             }
                             // The local and remote moves mirror each other before recursing, and
                             // the same parent step on both sides restores them afterwards.
                             Directory.SetCurrentDirectory(upload_directory);
-                            ftpClient.CreateDirectory(upload_directory);
+                            ftpClient.ChangeDirectory(upload_directory);
                             total_files += UploadEntries(item, subdirs, total_files);
                             Directory.SetCurrentDirectory(StringTable.get_item(2865));
-                            ftpClient.CreateDirectory(StringTable.get_item(2865));
+                            ftpClient.ChangeDirectory(StringTable.get_item(2865));
                         }
                         else
                         {

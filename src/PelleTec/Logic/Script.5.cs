@@ -46,7 +46,7 @@ namespace PelleTec.Logic
                 // folder when this value is non-empty.
                 wd = Directory.GetCurrentDirectory() + @"\";
 
-                if (directory.Length > 0) ftpClient.CreateDirectory(directory);
+                if (directory.Length > 0) ftpClient.ChangeDirectory(directory);
 
                 #region if(filename doesnt match download exclusion list)
                 // Skipped files are reported with ReturnCode.FILENAME_MATCHES_DOWNLOAD_EXCLUSION
@@ -63,7 +63,7 @@ namespace PelleTec.Logic
                     }
                     catch { }
 
-                    ftpClient.Upload(filename, local_file, lastHopefullyWrite);
+                    ftpClient.Download(filename, local_file, lastHopefullyWrite);
 
                 }
                 else
@@ -72,7 +72,7 @@ namespace PelleTec.Logic
                 }
                 #endregion
 
-                ftpClient.CreateDirectory(currentRemoteDir);
+                ftpClient.ChangeDirectory(currentRemoteDir);
 
                 return ReturnCode.SUCCESS;
             }
@@ -85,7 +85,7 @@ namespace PelleTec.Logic
                     // Either value may still be "" if the failure happened before it was captured,
                     // and then that folder is not restored.
                     if (wd.Length > 0) System.IO.Directory.SetCurrentDirectory(wd);
-                    if (currentRemoteDir.Length > 0) ftpClient.CreateDirectory(currentRemoteDir);
+                    if (currentRemoteDir.Length > 0) ftpClient.ChangeDirectory(currentRemoteDir);
                 }
                 catch { }
                 return ExceptionHandler(e, Localization.FileDownloadError, true);
@@ -134,7 +134,7 @@ namespace PelleTec.Logic
 
                 wd = Directory.GetCurrentDirectory() + @"\";
 
-                if (remote_directory.Length > 0) ftpClient.CreateDirectory(remote_directory);
+                if (remote_directory.Length > 0) ftpClient.ChangeDirectory(remote_directory);
                 // The local folder is switched before the exclusion check and before reading the
                 // file time, because from here on the file is addressed only by its bare name.
                 if (local_directory.Length > 0) System.IO.Directory.SetCurrentDirectory(local_directory);
@@ -148,7 +148,7 @@ namespace PelleTec.Logic
                     // Read in the local time zone and passed along so the transferred copy keeps
                     // the file's modification time.
                     DateTime modified = System.IO.File.GetLastWriteTime(local_filename);
-                    ftpClient.Download(local_filename, remote_filename, modified);
+                    ftpClient.Upload(local_filename, remote_filename, modified);
                 }
                 else
                 {
@@ -156,7 +156,7 @@ namespace PelleTec.Logic
                 }
                 #endregion
 
-                ftpClient.CreateDirectory(currentRemoteDir);
+                ftpClient.ChangeDirectory(currentRemoteDir);
                 // Restores the process-wide working folder so later commands resolve relative
                 // local paths as before.
                 Directory.SetCurrentDirectory(wd);
@@ -168,7 +168,7 @@ namespace PelleTec.Logic
                 try
                 {
                     if (wd.Length > 0) System.IO.Directory.SetCurrentDirectory(wd);
-                    if (currentRemoteDir.Length > 0) ftpClient.CreateDirectory(currentRemoteDir);
+                    if (currentRemoteDir.Length > 0) ftpClient.ChangeDirectory(currentRemoteDir);
                 }
                 catch { }
                 return ExceptionHandler(e, Localization.FileUploadError, true);

@@ -124,7 +124,7 @@ namespace PelleTec.Logic
                 // Called here with remote_dir after it was checked to exist, and again with
                 // old_ftp_dir afterwards, so the transfer starts in remote_dir and the previous
                 // remote directory is restored.
-                ftpClient.CreateDirectory(remote_dir);
+                ftpClient.ChangeDirectory(remote_dir);
 
                 #endregion
 
@@ -176,7 +176,7 @@ namespace PelleTec.Logic
 
                 // Restore order mirrors setup: remote directory first, then the local working
                 // directory.
-                ftpClient.CreateDirectory(old_ftp_dir);
+                ftpClient.ChangeDirectory(old_ftp_dir);
                 Directory.SetCurrentDirectory(curr_dir);
             }
             catch (Exception exc)
@@ -189,7 +189,7 @@ namespace PelleTec.Logic
                     Directory.SetCurrentDirectory(curr_dir);
                     // Skipped when the failure came before the remote directory was read.
                     if (old_ftp_dir.Length > 0)
-                        ftpClient.CreateDirectory(old_ftp_dir);
+                        ftpClient.ChangeDirectory(old_ftp_dir);
                 }
                 catch { }
 
@@ -224,7 +224,7 @@ namespace PelleTec.Logic
             // temp folder and switched back afterwards.
             Directory.SetCurrentDirectory(temp_dir);
 
-            ftpClient.Download(temp_filename, null, null);
+            ftpClient.Upload(temp_filename, null, null);
             Directory.SetCurrentDirectory(current_local_dir);
 
             // Read immediately after the transfer so the time taken by the transfer adds as little

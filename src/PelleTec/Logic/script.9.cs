@@ -60,7 +60,7 @@ namespace PelleTec.Logic
                     if (!remoteList.Exists(filter.EqualsFileNameCaseless))
                     {
                         ShowMessageFileOrFolderAction("UPLOAD", "[U] ", path + prvok, true, 0);
-                        ftpClient.Download(prvok, null, localLastModification);
+                        ftpClient.Upload(prvok, null, localLastModification);
                     }
                     else
                     {
@@ -70,7 +70,7 @@ namespace PelleTec.Logic
                         if (outOfTime != null && (bool)outOfTime)
                         {
                             ShowMessageFileOrFolderAction("UPLOAD", "[U] ", path + prvok, true, 0);
-                            ftpClient.Download(prvok, null, localLastModification);
+                            ftpClient.Upload(prvok, null, localLastModification);
                         }
                         else
                         {
@@ -94,16 +94,16 @@ namespace PelleTec.Logic
 
                         if (!ftpClient.DirectoryExists(dirName))
                         {
-                            ftpClient.RemoveDirectory(dirName);
+                            ftpClient.CreateDirectory(dirName);
                         }
 
                         Directory.SetCurrentDirectory(dirName);
-                        ftpClient.CreateDirectory(dirName);
+                        ftpClient.ChangeDirectory(dirName);
 
                         UploadDirectory(recursive, filename, highestLevel, serverDstOffset);
 
                         Directory.SetCurrentDirectory("..");
-                        ftpClient.CreateDirectory("..");
+                        ftpClient.ChangeDirectory("..");
                     }
                 }
             }
@@ -153,7 +153,7 @@ namespace PelleTec.Logic
                     {
                         ShowMessageFileOrFolderAction("DOWNLOAD", "[+] ", path + prvok, true, 0);
                         DateTime? remoteLastModification = GetAdjustedRemoteTime(prvok, localDstOffset);
-                        ftpClient.Upload(prvok, null, remoteLastModification);
+                        ftpClient.Download(prvok, null, remoteLastModification);
                     }
                     else
                     {
@@ -162,7 +162,7 @@ namespace PelleTec.Logic
                         if (outOfTime != null && !(bool)outOfTime)
                         {
                             ShowMessageFileOrFolderAction("DOWNLOAD", "[+] ", path + prvok, true, 0);
-                            ftpClient.Upload(prvok, null, locLastMod);
+                            ftpClient.Download(prvok, null, locLastMod);
                         }
                         else
                         {
@@ -187,12 +187,12 @@ namespace PelleTec.Logic
                         }
 
                         Directory.SetCurrentDirectory(prvok);
-                        ftpClient.CreateDirectory(prvok);
+                        ftpClient.ChangeDirectory(prvok);
 
                         DownloadDirectory(recursive, filename, highestLevel, localDstOffset);
 
                         Directory.SetCurrentDirectory("..");
-                        ftpClient.CreateDirectory("..");
+                        ftpClient.ChangeDirectory("..");
                     }
                 }
             }
