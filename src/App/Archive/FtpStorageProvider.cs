@@ -244,8 +244,8 @@ namespace App.Archive
                     {
                         if (modifiedTime.HasValue)
                         {
-                            File.SetLastWriteTime(localFile, modifiedTime.Value);
-                            File.SetCreationTime(localFile, modifiedTime.Value);
+                            File.SetLastWriteTime(localFile ?? remoteFile, modifiedTime.Value);
+                            File.SetCreationTime(localFile ?? remoteFile, modifiedTime.Value);
                         }
                     }
                 }
@@ -868,7 +868,7 @@ namespace App.Archive
             }
             if (b != null)
             {
-                a = b.ErrorCode;
+                a = b.NativeErrorCode;
             }
             return a;
         }

@@ -224,8 +224,8 @@ namespace App.Archive
                     {
                         if (modifiedTime.HasValue)
                         {
-                            File.SetLastWriteTime(localPath, modifiedTime.Value);
-                            File.SetCreationTime(localPath, modifiedTime.Value);
+                            File.SetLastWriteTime(localPath ?? remotePath, modifiedTime.Value);
+                            File.SetCreationTime(localPath ?? remotePath, modifiedTime.Value);
                         }
                     }
                 }
@@ -243,7 +243,8 @@ namespace App.Archive
             }
             finally
             {
-                Progress(Constants.Get(18019),Constants.Get(18023),Constants.Get(18027));
+                if (Progress != null)
+                    Progress(Constants.Get(18019),Constants.Get(18023),Constants.Get(18027));
             }
         }
 
@@ -325,7 +326,8 @@ namespace App.Archive
             }
             finally
             {
-                Progress(Constants.Get(18095),Constants.Get(18099),Constants.Get(18103));
+                if (Progress != null)
+                    Progress(Constants.Get(18095),Constants.Get(18099),Constants.Get(18103));
             }
         }
 
@@ -411,7 +413,8 @@ namespace App.Archive
             }
             finally
             {
-                Progress(Constants.Get(18163),Constants.Get(18167),Constants.Get(18171));
+                if (Progress != null)
+                    Progress(Constants.Get(18163),Constants.Get(18167),Constants.Get(18171));
             }
         }
 
@@ -826,7 +829,7 @@ namespace App.Archive
                 win32exeption = (e.InnerException as System.ComponentModel.Win32Exception);
 
             if (win32exeption != null)
-                code = win32exeption.ErrorCode;
+                code = win32exeption.NativeErrorCode;
 
             return code;
         }
@@ -841,7 +844,8 @@ namespace App.Archive
             if ((DateTime.Now - lastProgressTime > progressInterval) || (e.BytesTransferred == 0) || (e.BytesTransferred == e.BytesTotal))
             {
                 lastProgressTime = DateTime.Now;
-                Progress(e.BytesTransferred,e.BytesTotal,e.BytesPerSecond);
+                if (Progress != null)
+                    Progress(e.BytesTransferred,e.BytesTotal,e.BytesPerSecond);
             }
         }
 

@@ -221,8 +221,8 @@ namespace App.Archive
                     {
                         if (modifiedTime.HasValue)
                         {
-                            System.IO.File.SetLastWriteTime(remoteFile, modifiedTime.Value);
-                            System.IO.File.SetCreationTime(remoteFile, modifiedTime.Value);
+                            System.IO.File.SetLastWriteTime(localFile ?? remoteFile, modifiedTime.Value);
+                            System.IO.File.SetCreationTime(localFile ?? remoteFile, modifiedTime.Value);
                         }
                     }
                 }
@@ -766,7 +766,7 @@ namespace App.Archive
             }
             if (ex != null)
             {
-                result = ex.ErrorCode;
+                result = ex.NativeErrorCode;
             }
             return result;
         }
