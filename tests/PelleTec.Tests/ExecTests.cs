@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PelleTec.Tests
@@ -52,6 +53,16 @@ namespace PelleTec.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void ExecReadsMuchErrorOutputWithoutHanging()
+        {
+            string path = Stubs() + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
+            // More than a pipe holds goes to standard error before standard output closes.
+            Task<string> exec = Task.Run(() => ExecWithPath(path, "head -c 300000 /dev/zero >&2; exit 4"));
+            Assert.True(exec.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Equal("4", exec.Result);
         }
 
         [Fact]

@@ -88,8 +88,25 @@ namespace PelleTec.Tests
         [Fact]
         public void SyncDownloadDeleteRemovesWhatTheLocalSideHasAndTheServerNot()
         {
-            Run(new[] { "old.txt", "sub/d.txt", "gone/x.txt" }, new[] { "a.txt", "sub/c.txt" }, () => Assert.Equal("", Sync(Local, Remote, SyncMethod.DOWNLOAD_DELETE, true, "")));
-            Assert.Equal(new[] { "a.txt", "sub", "sub/c.txt" }, Tree(Local));
+            Run(new[] { "old.txt", "sub/d.txt", "gone/x.txt", "keep/k.txt" }, new[] { "a.txt", "sub/c.txt" }, () =>
+            {
+                // A local folder in the upload exclusion list is not the script's to remove.
+                Assert.Equal("", AddExclusion(Location.LOCAL, "keep/"));
+                Assert.Equal("", Sync(Local, Remote, SyncMethod.DOWNLOAD_DELETE, true, ""));
+            });
+            Assert.Equal(new[] { "a.txt", "keep", "keep/k.txt", "sub", "sub/c.txt" }, Tree(Local));
+        }
+
+        [Fact]
+        public void SyncUploadComparesALocalNameWithTheServersNameThatDiffersOnlyInCase()
+        {
+            Run(new[] { "Case.txt" }, new[] { "case.txt" }, () =>
+            {
+                // The server's copy is the newer one, so nothing is sent.
+                File.SetLastWriteTime(Path.Combine(Local, "Case.txt"), new System.DateTime(2020, 1, 1));
+                Assert.Equal("", Sync(Local, Remote, SyncMethod.UPLOAD, false, ""));
+            });
+            Assert.Equal(new[] { "case.txt" }, Tree(Remote));
         }
     }
 }

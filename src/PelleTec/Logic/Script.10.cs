@@ -163,9 +163,9 @@ namespace PelleTec.Logic
                     string foldername = new DirectoryInfo(directory).Name;
                     if (!ftpClient.DirectoryExists(foldername))
                     {
-                        // Folder names are checked against the download exclusion list here, not
-                        // the upload one.
-                        if (exclusionList.DoesDirectoryMatchDownloadExclusionList(full_path, foldername))
+                        // Local folder names are checked against the upload exclusion list, as the
+                        // local files are in UploadFiles.
+                        if (exclusionList.DoesDirectoryMatchUploadExclusionList(full_path, foldername))
                         {
                             ShowMessageFileOrFolderAction("read_out_folder_on_client", "SKIP_DUE_TO_EXCLUSION", full_path + foldername + "\\", true, 1);
                             continue;
@@ -219,7 +219,7 @@ namespace PelleTec.Logic
                 // Redirecting both streams needs UseShellExecute set to false. "/C" makes cmd.exe
                 // run the one command and then close, so its exit code is the command's own exit
                 // code.
-                Process p = Process.Start(new ProcessStartInfo(@"cmd.exe", "/C " + external_command)
+                using Process p = Process.Start(new ProcessStartInfo(@"cmd.exe", "/C " + external_command)
                 {
                     RedirectStandardOutput = true,
                     RedirectStandardError = true,
@@ -232,13 +232,14 @@ namespace PelleTec.Logic
 
                 do
                 {
-                    // Standard output is read to its end before standard error is read. Each
-                    // ReadToEnd returns only once its stream is closed, which normally happens
-                    // when the command finishes.
+                    // Standard error is read while standard output is read to its end, so a command
+                    // that fills either pipe is never left waiting. Each read ends only once its
+                    // stream is closed, which normally happens when the command finishes.
+                    System.Threading.Tasks.Task<string> errors_read = stdErr.ReadToEndAsync();
                     string manyline = stdOut.ReadToEnd();
                     ShowMessage(manyline, MessageStyle.Private, null);
 
-                    string errors = stdErr.ReadToEnd();
+                    string errors = errors_read.Result;
                     ShowMessage(errors, MessageStyle.Private, null);
 
                     // int.MaxValue milliseconds is about 24.8 days, so this wait acts as waiting

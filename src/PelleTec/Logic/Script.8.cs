@@ -230,9 +230,10 @@ namespace PelleTec.Logic
             // Read immediately after the transfer so the time taken by the transfer adds as little
             // as possible to the measured offset.
             DateTime server_modification_time = ftpClient.GetModifiedTime(temp_filename);
+            DateTime local_time = DateTime.Now;
 
             ShowMessage(Resource.STATUS_TEMP_FILE_SERVER_MOD_TIME + server_modification_time.ToLongTimeString(), MessageStyle.DETAIL);
-            ShowMessage(Resource.STATUS_TEMP_FILE_CURRENT_LOCAL_TIME + DateTime.Now.ToLongTimeString(), MessageStyle.DETAIL);
+            ShowMessage(Resource.STATUS_TEMP_FILE_CURRENT_LOCAL_TIME + local_time.ToLongTimeString(), MessageStyle.DETAIL);
 
             try
             {
@@ -248,9 +249,9 @@ namespace PelleTec.Logic
                 ShowMessage(Resource.ERROR_CLEANING_TEMP_FILE_NOT_FATAL + exc.Message, MessageStyle.DETAIL);
             }
 
-            // DateTime.Now is read again here, after the cleanup, so the time spent deleting is
+            // The local time read with the server time is used, so the time spent deleting is not
             // included in the result.
-            return server_modification_time - DateTime.Now;
+            return server_modification_time - local_time;
         }
         #endregion
     }

@@ -64,7 +64,7 @@ namespace PelleTec.Logic
                     }
                     else
                     {
-                        string rem = remoteList.FirstOrDefault(filter.EqualsFileName);
+                        string rem = remoteList.FirstOrDefault(filter.EqualsFileNameCaseless);
                         DateTime? remoteLastModification;
                         bool? outOfTime = CompareTimestamps(rem, prvok, serverDstOffset, out remoteLastModification);
                         if (outOfTime != null && (bool)outOfTime)
