@@ -1,5 +1,5 @@
 // Stand-in for the paid MailBee library (MailBee.Mime.EmailAddress): the sender's address that
-// Smtp.Send hands on to System.Net.Mail.
+// Smtp.Send hands on to MailKit.
 namespace MailBee.Mime
 {
     public class EmailAddress

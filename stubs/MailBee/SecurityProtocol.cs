@@ -1,5 +1,5 @@
 // Stand-in for the paid MailBee library (MailBee.Security.SecurityProtocol); the stand-in hands
-// sending on to System.Net.Mail, which does not use this value.
+// sending on to MailKit, which agrees the TLS version itself.
 namespace MailBee.Security
 {
     public enum SecurityProtocol

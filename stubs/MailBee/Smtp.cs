@@ -1,9 +1,10 @@
 // Stand-in for the paid MailBee library (MailBee.SmtpMail.Smtp): only the members PelleTec calls,
-// handing the sending on to the framework's System.Net.Mail (plain SMTP).
+// handing the sending on to MailKit 4.18.2 (plain SMTP, or STARTTLS when the server's SslMode asks for it).
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Mail;
 using MailBee.Mime;
+using MailBee.Security;
+using MailKit.Security;
+using MimeKit;
 
 namespace MailBee.SmtpMail
 {
@@ -27,38 +28,50 @@ namespace MailBee.SmtpMail
             attachments.Add(path);
         }
 
-        // Sends through the first server; a failure throws as System.Net.Mail does.
+        // Starts a new message: the addresses, subject, body and attachments of the last one go.
+        public void ResetMessage()
+        {
+            From.AsString = To.AsString = Cc.AsString = Bcc.AsString = null;
+            Subject = BodyPlainText = null;
+            attachments.Clear();
+        }
+
+        // Sends through the first server; a failure throws as MailKit does. Bcc addresses are
+        // recipients only: MailKit leaves their header out of the mail.
         public bool Send()
         {
             SmtpServer server = SmtpServers[0];
-            using (MailMessage message = new MailMessage())
-            using (SmtpClient client = new SmtpClient(server.Name, server.Port))
+            MimeMessage message = new MimeMessage();
+            message.From.Add(MailboxAddress.Parse(From.AsString));
+            AddAddresses(message.To, To.AsString);
+            AddAddresses(message.Cc, Cc.AsString);
+            AddAddresses(message.Bcc, Bcc.AsString);
+            message.Subject = Subject;
+            BodyBuilder body = new BodyBuilder { TextBody = BodyPlainText };
+            foreach (string path in attachments)
             {
-                message.From = new MailAddress(From.AsString);
-                AddAddresses(message.To, To.AsString);
-                AddAddresses(message.CC, Cc.AsString);
-                AddAddresses(message.Bcc, Bcc.AsString);
-                message.Subject = Subject;
-                message.Body = BodyPlainText;
-                foreach (string path in attachments)
-                {
-                    message.Attachments.Add(new Attachment(path));
-                }
+                ((MimePart)body.Attachments.Add(path)).ContentTransferEncoding = ContentEncoding.Base64;
+            }
+            message.Body = body.ToMessageBody();
+            using (MailKit.Net.Smtp.SmtpClient client = new MailKit.Net.Smtp.SmtpClient())
+            {
+                client.Connect(server.Name, server.Port, server.SslMode == SslStartupMode.UseStartTls ? SecureSocketOptions.StartTls : SecureSocketOptions.None);
                 if (server.AccountName != null)
                 {
-                    client.Credentials = new NetworkCredential(server.AccountName, server.Password);
+                    client.Authenticate(server.AccountName, server.Password);
                 }
                 client.Send(message);
+                client.Disconnect(true);
             }
             return true;
         }
 
         // A comma-separated list; an empty one adds nobody.
-        private static void AddAddresses(MailAddressCollection addresses, string list)
+        private static void AddAddresses(InternetAddressList addresses, string list)
         {
             if (!string.IsNullOrEmpty(list))
             {
-                addresses.Add(list);
+                addresses.AddRange(InternetAddressList.Parse(list));
             }
         }
     }

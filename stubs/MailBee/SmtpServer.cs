@@ -1,5 +1,5 @@
 // Stand-in for the paid MailBee library (MailBee.SmtpMail.SmtpServer): the server that Smtp.Send
-// hands on to System.Net.Mail.SmtpClient.
+// hands on to MailKit's SmtpClient.
 using MailBee.Security;
 
 namespace MailBee.SmtpMail
@@ -22,8 +22,9 @@ namespace MailBee.SmtpMail
         public string AccountName { get; set; }
         public string Password { get; set; }
         public int Port { get; set; } = 25;
-        // Kept only: System.Net.Mail is used for plain SMTP, which is what None asks for.
+        // None sends over a plain connection, UseStartTls starts TLS first.
         public SslStartupMode SslMode { get; set; }
+        // Kept only: MailKit agrees the TLS version with the server.
         public SecurityProtocol SslProtocol { get; set; }
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the paid MailBee library (MailBee.Security.SslStartupMode); the stand-in hands
-// sending on to System.Net.Mail with a plain connection.
+// Stand-in for the paid MailBee library (MailBee.Security.SslStartupMode): None sends over a plain
+// connection, UseStartTls starts TLS on it (STARTTLS) before anything else is sent.
 namespace MailBee.Security
 {
     public enum SslStartupMode
     {
-        None
+        None,
+        UseStartTls
     }
 }

@@ -50,11 +50,29 @@ namespace PelleTec.Tests
                 Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(attachment)), mail);
                 Assert.DoesNotContain("bcc-" + id, mail);
                 Assert.Contains("bcc-" + id + "@example.org", File.ReadAllText(Path.Combine(SmtpBase, "sink.log")));
+                // The next mail from the same script carries no attachment of the last one.
+                Assert.Equal("", SendTo("2525", id + "-next", ""));
+                Assert.DoesNotContain("filename=", MailsWith(id + "-next").Single());
             }
             finally
             {
                 File.Delete(attachment);
             }
+        }
+
+        [Fact]
+        public void ChosenSecurityProtocolStartsTlsBeforeTheMailIsSent()
+        {
+            string to = Guid.NewGuid().ToString("N") + "@example.org";
+            Capture(() =>
+            {
+                // The servers' certificate is issued to "localhost" and trusted for the tests.
+                Assert.Equal("", SetEmailServer("localhost", "", "", SmtpSecurityProtocol.TLS));
+                Assert.Equal("", SetEmailServerPort("2525"));
+                Assert.Equal("", SendEmail("from@example.org", to, "", "", "tls", "body text", ""));
+            });
+            string envelope = File.ReadAllLines(Path.Combine(SmtpBase, "sink.log")).Single(l => l.Contains("RCPT TO: " + to));
+            Assert.Contains("'TLSv1.", envelope);
         }
 
         [Fact]

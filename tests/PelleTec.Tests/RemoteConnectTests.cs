@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PelleTec.Tests
@@ -50,7 +51,7 @@ namespace PelleTec.Tests
                 Assert.Equal("9016", RawCommand("NOOP"));
                 Assert.Equal("", CloseHost());
                 Assert.Equal("0", IsConnected());
-                Assert.Equal("", SetKeyFile(Base + "/ssh/./keys/id_ed25519"));
+                Assert.Equal("", SetKeyFile(Base + "/ssh/keys/id_ed25519"));
                 Assert.Equal("", OpenHost("127.0.0.1", "tester"));
                 Assert.Equal("1", IsConnected());
                 Assert.Equal("", CloseHost());
@@ -88,6 +89,29 @@ namespace PelleTec.Tests
                 Assert.Equal("/", CwDir());
                 Assert.Equal("", CloseHost());
             });
+        }
+
+        [Fact]
+        public void ImplicitFtpsWithoutAPortConnectsToPort990()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 990);
+            listener.Start();
+            try
+            {
+                // The connection is closed at once, so the TLS handshake fails without waiting.
+                Task<TcpClient> accepted = listener.AcceptTcpClientAsync();
+                accepted.ContinueWith(t => t.Result.Close());
+                Capture(() =>
+                {
+                    Assert.Equal("", SetProtocol(ProtocolType.FTPS_IMPLICIT));
+                    Assert.NotEqual("", OpenHost("127.0.0.1", "tester", "testpass"));
+                });
+                Assert.True(accepted.IsCompleted);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
@@ -133,8 +157,8 @@ namespace PelleTec.Tests
                 Assert.Equal("-1", SetPort("0"));
                 Assert.Equal("-2", SetPort("port"));
                 Assert.Equal("-5", SetTimeout("-1"));
-                Assert.Equal("-6", SetKeyFile(Base + "/ssh/keys/id_ed25519"));
-                Assert.Equal("-7", SetKeyFile(Base + "/ssh/./keys/missing"));
+                Assert.Equal("-6", SetKeyFile(Base + "/ssh/./keys/id_ed25519"));
+                Assert.Equal("-7", SetKeyFile(Base + "/ssh/keys/missing"));
                 Assert.Equal("", SetProtocol(ProtocolType.SFTP));
                 Assert.Equal("", SetPort(ClosedPort().ToString()));
                 Assert.Equal("-1", OpenHost("127.0.0.1", "tester", "testpass"));

@@ -44,16 +44,43 @@ namespace PelleTec.Tests
             InRemoteFolder(() =>
             {
                 Assert.Equal("5", GetFileSize(Location.REMOTE, "a.txt"));
-                Assert.Equal("2021.3.4 5:6:7", GetFileTime(Location.REMOTE, "a.txt"));
-                // "0" is found, "1" is not; the DIRECTORY branch is the one that lists files.
-                Assert.Equal("0", Exist(ExistWhere.REMOTE, ExistWhat.DIRECTORY, "a.txt"));
-                Assert.Equal("1", Exist(ExistWhere.REMOTE, ExistWhat.DIRECTORY, "c.txt"));
+                Assert.Equal("2021.03.04 05:06:07", GetFileTime(Location.REMOTE, "a.txt"));
+                // "0" is found, "1" is not.
+                Assert.Equal("0", Exist(ExistWhere.REMOTE, ExistWhat.FILE, "a.txt"));
+                Assert.Equal("1", Exist(ExistWhere.REMOTE, ExistWhat.DIRECTORY, "a.txt"));
+                Assert.Equal("1", Exist(ExistWhere.REMOTE, ExistWhat.FILE, "c.txt"));
+                string saved = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(Home);
+                Assert.Equal("0", Exist(ExistWhere.LOCAL, ExistWhat.DIRECTORY, Id));
+                Assert.Equal("1", Exist(ExistWhere.LOCAL, ExistWhat.FILE, Id));
+                Directory.SetCurrentDirectory(saved);
                 string list;
                 GetList("x", out list, GetListWhat.REMOTE_FILES, "*.txt");
                 Assert.Equal("a.txt", list);
                 Assert.Equal("", DeleteFile("b.log"));
                 Assert.False(File.Exists(Path.Combine(top, "b.log")));
             });
+        }
+
+        [Fact]
+        public void DeleteWithAMaskInAFolderKeepsTheExcludedFile()
+        {
+            File.WriteAllText(Path.Combine(top, "c.txt"), "c");
+            try
+            {
+                Capture(() =>
+                {
+                    OpenSftp();
+                    Assert.Equal("", AddExclusion(Location.REMOTE, top + "/a.txt"));
+                    Assert.Equal("", DeleteFile(Id + "/*.txt"));
+                });
+                Assert.True(File.Exists(Path.Combine(top, "a.txt")));
+                Assert.False(File.Exists(Path.Combine(top, "c.txt")));
+            }
+            finally
+            {
+                Directory.Delete(top, true);
+            }
         }
 
         [Fact]

@@ -90,8 +90,8 @@ namespace PelleTec.Logic
                         if (!this.keepPartialFiles)
                         {
                             //when port was not explicitly set, use default value
-                            ShowMessage("Setting port to default value (21)...", MessageStyle.Warning);
-                            ((FtpStorageProvider)ftpClient).DefaultTimeout = 21;
+                            ShowMessage("Setting port to default value (990)...", MessageStyle.Warning);
+                            ((FtpStorageProvider)ftpClient).DefaultTimeout = 990;
                         }
                         else //set user defined port
                         {
@@ -312,9 +312,9 @@ namespace PelleTec.Logic
                 // "/./" or "\.\" segment, with either kind of slash.
                 Regex self_path_link_filter = new Regex(@"(^\.[\\\/])|((\\|\/)\.(\\|\/))", RegexOptions.IgnoreCase);
 
-                // A path with none of those dot segments is rejected with -6, so a plain
-                // "keys/id_rsa" fails while "./keys/id_rsa" passes.
-                if (!self_path_link_filter.IsMatch(key_file_path_param))
+                // A path with one of those dot segments is rejected with -6, so "./keys/id_rsa"
+                // fails while a plain "keys/id_rsa" passes.
+                if (self_path_link_filter.IsMatch(key_file_path_param))
                 {
                     throw new PelleTecCommandException() { error_message = "The path to the key file does not use the correct format.", error_code = -6 };
                 }

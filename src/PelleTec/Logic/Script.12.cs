@@ -212,7 +212,7 @@ namespace PelleTec.Logic
             // either value.
             try
             {
-                if (filename == ExistWhat.FILE)
+                if (filename == ExistWhat.DIRECTORY)
                 {
                     if (location == ExistWhere.LOCAL)
                     {

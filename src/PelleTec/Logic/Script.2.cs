@@ -264,7 +264,7 @@ namespace PelleTec.Logic
                 else {
                     List<string> filelist = ftpClient.ListFiles(filename);
                     foreach(string f in filelist) {
-						if (exclusionList.DoesFileMatchDownloadExclusionList(path, f))
+						if (exclusionList.DoesFileMatchDownloadExclusionList(tmpCurrDir, f))
 						{
 							ShowMessageFileOrFolderAction(StringTable.GetString(4577), StringTable.GetString(4594), tmpCurrDir + f, Constants.GetValue(6083) != 0, Constants.GetValue(6087));
 						}

@@ -39,10 +39,9 @@ namespace PelleTec.Logic
 
                     FileInfo fi = new FileInfo(path);
 
-                    // Fields are not zero-padded, so 5 March 2024 09:07:03 comes out as "2024.3.5
-                    // 9:7:3", which the strict pattern in SetFileTime would reject if passed back
-                    // unchanged.
-                    string ret = string.Format("{0}.{1}.{2} {3}:{4}:{5}",
+                    // Fields are zero-padded, so 5 March 2024 09:07:03 comes out as "2024.03.05
+                    // 09:07:03", which SetFileTime's pattern takes back unchanged.
+                    string ret = string.Format("{0:0000}.{1:00}.{2:00} {3:00}:{4:00}:{5:00}",
                             fi.LastWriteTime.Year,
                             fi.LastWriteTime.Month,
                             fi.LastWriteTime.Day,
@@ -82,7 +81,7 @@ namespace PelleTec.Logic
                         // script commands keep resolving paths against it.
                         this.ftpClient.ChangeDirectory(tmp1);
                     }
-                    string ret = string.Format("{0}.{1}.{2} {3}:{4}:{5}",
+                    string ret = string.Format("{0:0000}.{1:00}.{2:00} {3:00}:{4:00}:{5:00}",
                         modified_time.Year,
                         modified_time.Month,
                         modified_time.Day,

@@ -195,9 +195,9 @@ namespace PelleTec.Logic
                             Directory.SetCurrentDirectory(get_directory);
                             ftpClient.ChangeDirectory(get_directory);
 
-                            // The nested call gets the running total, and its return value is
-                            // added onto that total.
-                            total_files += DownloadEntries(item, subdirs, total_files);
+                            // The nested call gets the running total and returns it with its own
+                            // files added.
+                            total_files = DownloadEntries(item, subdirs, total_files);
                             // Local and remote are stepped back with the same string so both ends
                             // are in the parent folder again before the next directory in the loop
                             // is handled.
@@ -384,7 +384,7 @@ namespace PelleTec.Logic
                             // the same parent step on both sides restores them afterwards.
                             Directory.SetCurrentDirectory(upload_directory);
                             ftpClient.ChangeDirectory(upload_directory);
-                            total_files += UploadEntries(item, subdirs, total_files);
+                            total_files = UploadEntries(item, subdirs, total_files);
                             Directory.SetCurrentDirectory(StringTable.get_item(2865));
                             ftpClient.ChangeDirectory(StringTable.get_item(2865));
                         }

@@ -127,9 +127,9 @@ namespace PelleTec.Logic
                     new SmtpServer(server_address, user_name, password):
                     new SmtpServer(server_address);
 
-                // SslMode is always None here, so the chosen SslProtocol is set on a connection
-                // that does not start SSL at connect time.
-                smtpServer.SslMode   = SslStartupMode.None;
+                // Any chosen security protocol starts TLS on the connection (STARTTLS) before the
+                // login and the mail are sent; NOT_SET keeps the connection plain.
+                smtpServer.SslMode   = security_protocol == SmtpSecurityProtocol.NOT_SET ? SslStartupMode.None : SslStartupMode.UseStartTls;
                 switch(security_protocol)
                 {
                     case SmtpSecurityProtocol.NOT_SET:
@@ -197,7 +197,8 @@ namespace PelleTec.Logic
 
                 // These values are written onto the shared object, so a later send reuses the same
                 // object and overwrites them. Pass empty strings rather than null for unused cc
-                // and bcc.
+                // and bcc. The message is reset first, so no attachment of an earlier send is kept.
+                cd198c51576ed2cc0d17dbb339e550140.ResetMessage();
                 cd198c51576ed2cc0d17dbb339e550140.From.AsString        = from;
                 cd198c51576ed2cc0d17dbb339e550140.To.AsString          = to;
                 cd198c51576ed2cc0d17dbb339e550140.Cc.AsString          = cc;
